@@ -13,6 +13,15 @@ public class PlayerBehaviour : NetworkBehaviour {
       GetComponent<Animator>().Play("swordSlash");
       AttackHit();
     }
+    if (Input.GetMouseButtonDown(1)) {
+      foreach (Collider other in Physics.OverlapSphere(transform.position + 2f * mainCamera.transform.forward, 1.5f)) {
+        PickUpBehaviour pickUp = other.GetComponent<PickUpBehaviour>();
+        if (pickUp != null) {
+          pickUp.updateHolderServerRpc(OwnerClientId);
+          break;
+        }
+      }
+    }
     if (attackCooldown > 0) attackCooldown -= Time.deltaTime;
   }
 
