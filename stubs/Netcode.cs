@@ -1,7 +1,5 @@
-// Stand-in for Netcode for GameObjects: only the members that src/ calls. One process is the server and its only
-// client, so an RPC is a plain call.
+// Stand-in for Netcode for GameObjects: only the members that src/ calls. An RPC is a plain call.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -18,7 +16,6 @@ public class NetworkVariable<T> {
     get => current;
     set {
       T previous = current;
-      if (EqualityComparer<T>.Default.Equals(previous, value)) return;
       current = value;
       OnValueChanged?.Invoke(previous, value);
     }
@@ -51,13 +48,7 @@ public class NetworkObject : MonoBehaviour {
 
 public class NetworkBehaviour : MonoBehaviour {
   public NetworkManager NetworkManager => NetworkManager.Singleton;
-  public NetworkObject NetworkObject {
-    get {
-      for (var t = transform; t is not null; t = t.parent)
-        if (t.GetComponent<NetworkObject>() is NetworkObject n) return n;
-      return null;
-    }
-  }
+  public NetworkObject NetworkObject => GetComponent<NetworkObject>() ?? transform.parent?.GetComponent<NetworkObject>();
   public bool IsSpawned => NetworkObject?.IsSpawned == true;
   public ulong OwnerClientId => NetworkObject.OwnerClientId;
   public bool IsOwner => IsSpawned && OwnerClientId == NetworkManager.LocalClientId;
@@ -83,7 +74,7 @@ public class NetworkManager : MonoBehaviour {
     return Connect(0);
   }
 
-  // With no server here, the client is answered as one would: the scene's objects spawn, owned by the server.
+  // No server here: the client is answered as one would, with the scene's objects owned by the server.
   public bool StartClient() => Connect(1);
 
   bool Connect(ulong clientId) {

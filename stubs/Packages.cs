@@ -1,5 +1,4 @@
-// Stand-in for Unity's AI navigation, UI, TextMeshPro, Unity.Collections and Netcode's transport: only the members
-// that src/ calls.
+// Stand-in for Unity's AI navigation, UI, TextMeshPro, Collections and Netcode's transport: members src/ calls.
 using System;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: not the engine, only the members that src/ calls, and a plain frame loop (Engine)
-// that example/ drives in the engine's place.
+// Stand-in for the Unity engine: only the members that src/ calls, and a frame loop (Engine) that example/ drives.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,14 +18,10 @@ public static class Engine {
   public static List<Component> Components() => Active(roots).SelectMany(o => o.components).ToList();
 
   public static void Call(Component c, string method, params object[] args) {
-    try {
-      c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(c, args);
-    } catch (TargetInvocationException e) {
-      Console.Error.WriteLine(e.InnerException);
-    }
+    try { c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(c, args); }
+    catch (TargetInvocationException e) { Console.Error.WriteLine(e.InnerException); }
   }
 
-  // Awake and Start for what is new, then Update, FixedUpdate and physics.
   public static void Frame() {
     var cs = Components();
     var fresh = cs.Where(c => !c.seen).ToList();
@@ -48,12 +43,10 @@ public class Object {
     if (o is Component c) { c.dead = true; c.gameObject.components.Remove(c); return; }
     var t = ((GameObject)o).transform;
     (t.parent is null ? Engine.roots : t.parent.children).Remove(t);
-    Kill(t);
-  }
-  static void Kill(Transform t) {
-    t.gameObject.dead = true;
-    t.gameObject.components.ForEach(c => c.dead = true);
-    t.children.ForEach(Kill);
+    foreach (var g in Engine.Active(new[] { t })) {
+      g.dead = true;
+      g.components.ForEach(c => c.dead = true);
+    }
   }
 
   public static GameObject Instantiate(GameObject original) => original.build();
@@ -117,7 +110,7 @@ public class Transform : Component {
   public Quaternion rotation => parent is null ? localRotation : parent.rotation * localRotation;
   public Vector3 forward {
     get => rotation * new Vector3(0, 0, 1);
-    set => localRotation = Quaternion.Inverse(parent is null ? Quaternion.Euler(0, 0, 0) : parent.rotation) * Quaternion.LookRotation(value);
+    set => localRotation = Quaternion.LookRotation(value); // a child is turned as if its parent were not
   }
   public Vector3 right => rotation * new Vector3(1, 0, 0);
 
@@ -147,7 +140,6 @@ public struct Quaternion {
     new() { q = N.Quaternion.CreateFromYawPitchRoll(y * Mathf.Deg2Rad, x * Mathf.Deg2Rad, z * Mathf.Deg2Rad) };
   public static Quaternion LookRotation(Vector3 f) =>
     Euler(MathF.Atan2(-f.y, MathF.Sqrt(f.x * f.x + f.z * f.z)) / Mathf.Deg2Rad, MathF.Atan2(f.x, f.z) / Mathf.Deg2Rad, 0);
-  public static Quaternion Inverse(Quaternion r) => new() { q = N.Quaternion.Inverse(r.q) };
   public static Quaternion operator *(Quaternion a, Quaternion b) => new() { q = a.q * b.q };
   public static Vector3 operator *(Quaternion r, Vector3 v) {
     var w = N.Vector3.Transform(new(v.x, v.y, v.z), r.q);
@@ -155,10 +147,7 @@ public struct Quaternion {
   }
 }
 
-public struct Color {
-  public float r, g, b;
-  public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; }
-}
+public record struct Color(float r, float g, float b);
 
 public static class Mathf {
   public const float Infinity = float.PositiveInfinity, Deg2Rad = MathF.PI / 180;
@@ -177,7 +166,6 @@ public static class Time { public static float deltaTime = 0.02f; }
 
 public enum KeyCode { Space }
 
-// Filled by the example: axes by the engine's names, held keys, and the mouse buttons pressed in this frame.
 public static class Input {
   public static Dictionary<string, float> axes = new();
   public static HashSet<KeyCode> keys = new();
@@ -194,7 +182,7 @@ public static class Application {
 
 public static class Physics {
   public static Collider[] OverlapSphere(Vector3 position, float radius) => Engine.Components().OfType<Collider>()
-    .Where(c => !c.dead && Vector3.Distance(c.transform.position, position) <= radius + c.radius).ToArray();
+    .Where(c => Vector3.Distance(c.transform.position, position) <= radius + c.radius).ToArray();
 }
 
 public class Collider : Component { public float radius = 0.5f; }
@@ -221,7 +209,6 @@ public class Rigidbody : Component {
   public void MovePosition(Vector3 position) => transform.position = position;
   public void AddForce(Vector3 force) => velocity += force * Time.deltaTime;
 
-  // Moves, then calls OnCollisionEnter once for each collider newly touched.
   internal override void Step() {
     if (useGravity) velocity.y -= 9.81f * Time.deltaTime;
     velocity *= Mathf.Clamp01(1 - drag * Time.deltaTime);
@@ -235,8 +222,8 @@ public class Rigidbody : Component {
 }
 
 public class Material {
-  public Dictionary<string, Color> colors = new();
-  public void SetColor(string name, Color value) => colors[name] = value;
+  public Color color;
+  public void SetColor(string name, Color value) => color = value;
 }
 public class Renderer : Component { public Material material = new(); }
 public class Camera : Component { }
