@@ -92,7 +92,7 @@ public static class Example {
     var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
     if (words.Length == 0) return;
     if (words[0] == "name" || words[0] == "address") {
-      var box = GameObject.Find(char.ToUpper(words[0][0]) + words[0][1..] + "Input/Text Area/Text");
+      var box = GameObject.Find((words[0] == "name" ? "Name" : "Address") + "Input/Text Area/Text");
       if (box != null) box.GetComponent<TextMeshProUGUI>().text = line.Substring(line.IndexOf(words[0]) + words[0].Length).Trim() + "\u200B";
     } else if (words[0] == "host" || words[0] == "client") {
       GameObject.Find(words[0] == "host" ? "HostButton" : "ClientButton")?.GetComponent<Button>().onClick.Invoke();
