@@ -17,6 +17,7 @@ public class CameraBehavior : NetworkBehaviour {
 	}
 
 	void Update() {
+		if (!IsOwner) return;
 		float mouseX = Input.GetAxis("Mouse X") * cameraSensitivity;
 		float mouseY = Input.GetAxis("Mouse Y") * cameraSensitivity;
 		xRotation -= mouseY;

@@ -19,6 +19,7 @@ public class FireballBehaviour : NetworkBehaviour {
   void OnCollisionEnter(Collision col) {
     if (!IsSpawned) return;
     if (col.gameObject.tag == "Player" || col.gameObject.tag == "Enemy") {
+      if (!IsServer) return;
       col.gameObject.GetComponent<EntityUIBehaviour>().DamageEntityServerRpc(col.gameObject, UnityEngine.Random.Range(10, 20));
       SelfDestructServerRpc();
     } else {

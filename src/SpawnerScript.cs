@@ -25,6 +25,7 @@ public class SpawnerScript : NetworkBehaviour
     private void SpawnObjectServerRpc(){
         GameObject spawnedObject = Instantiate(spawnObject);
         NavMeshHit hit;
+        spawnedObject.transform.position = transform.position;
         // The infinite radius finds the nearest mesh point however far away the spawner is. If
         // none is found, the agent is not warped.
         if(NavMesh.SamplePosition(transform.position, out hit, Mathf.Infinity, NavMesh.AllAreas)) {
@@ -35,7 +36,6 @@ public class SpawnerScript : NetworkBehaviour
         } else {
             spawnedObject.GetComponent<NavMeshAgent>().areaMask = 15;
         }
-        spawnedObject.transform.position = transform.position;
         spawnedObject.GetComponent<NetworkObject>().Spawn(true);
     }
 }
